@@ -137,9 +137,9 @@ namespace Zentevo.WindowsMobile.Forms
 			Array.Sort(directories);
 			foreach(string directory in directories)
 			{
-				// Cuts off the parent path and the backslash, leaving the bare folder name. For
+				// Cuts off the parent path and the separator, leaving the bare folder name. For
 				// example, "\Docs\Photos" under "\Docs" becomes "Photos".
-				string dir = directory.Substring(_initialDirectory.Length).Replace(@"\", string.Empty);
+				string dir = directory.Substring(_initialDirectory.Length).Replace(Path.DirectorySeparatorChar.ToString(), string.Empty);
 
 				this.FolderComboBox.Items.Add(dir);
 			}

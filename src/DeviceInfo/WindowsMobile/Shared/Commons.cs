@@ -42,13 +42,13 @@ namespace Zentevo.DeviceInfo.WindowsMobile.Shared
 				if (ofd.ShowDialog() == DialogResult.OK)
 				{
 					WindowsCE.Win32.Registry.ImportFromFile(ofd.FileName);
-					MessageBox.Show(Resources.RegistryFileImportSucceeded, Resources.ShortApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
+					MessageBox.Show(string.Format(Resources.RegistryFileImportSucceeded, ofd.FileName), Resources.ShortApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
 				}
 			}
 			catch(Exception ex)
 			{
 				if (ofd.Visible) { ofd.Close(); }
-				MessageBox.Show(string.Format(Resources.RegistryFileImportFailed, ex.Message), Resources.ShortApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
+				MessageBox.Show(string.Format(Resources.RegistryFileImportFailed, ofd.FileName, ex.Message), Resources.ShortApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
 			}
 		}
 

@@ -69,7 +69,7 @@ namespace Zentevo.DeviceInfo.WindowsMobile.Shared
 			AddFooter();
 			// The language section is last and gets no footer.
 			AddHeader(Resources.LanguageText);
-			AddValue(Resources.LanguageValue);
+			AddValue(string.Format(Resources.LanguageValue, System.Globalization.CultureInfo.CurrentUICulture.DisplayName, System.Globalization.CultureInfo.CurrentUICulture.Name));
 
 			// The OS text goes through the same "Microsoft " removal, so the clipboard text
 			// matches the list.
