@@ -91,9 +91,9 @@ namespace Zentevo.WindowsCE.Win32
         /// </summary>
         public void Transfer(string name, ref Color theValue, Color defaultValue)
         {
-            int valueR = defaultValue.R;
-            int valueG = defaultValue.G;
-            int valueB = defaultValue.B;
+            int valueR = theValue.R;
+            int valueG = theValue.G;
+            int valueB = theValue.B;
             Transfer(name + ".R", ref valueR, defaultValue.R);
             Transfer(name + ".G", ref valueG, defaultValue.G);
             Transfer(name + ".B", ref valueB, defaultValue.B);
