@@ -50,6 +50,12 @@ static void make_folders(const char *path)
 	mkdir(buffer, 0755);
 }
 
+static int is_folder(const char *path)
+{
+	struct stat info;
+	return stat(path, &info) == 0 && S_ISDIR(info.st_mode);
+}
+
 /* UTF-16 (up to its NUL or count units) to UTF-8; lower-cases each char when lower is set. */
 static void to_utf8(const wchar16 *text, size_t count, int lower, char *out, size_t size)
 {
@@ -186,6 +192,9 @@ int SHGetSpecialFolderPath(void *owner, wchar16 *buffer, int folder, int create)
 	}
 	snprintf(path, sizeof path, "%s/%s", device_root(), name);
 	make_folders(path); /* the device has its folders */
+	if (!is_folder(path)) {
+		return 0;
+	}
 	to_utf16(path, buffer, 260);
 	return 1;
 }
@@ -309,12 +318,6 @@ static int open_handle(const char *path)
 	}
 	key_paths[slot] = strdup(path);
 	return slot + 1;
-}
-
-static int is_folder(const char *path)
-{
-	struct stat info;
-	return stat(path, &info) == 0 && S_ISDIR(info.st_mode);
 }
 
 int RegOpenKeyExW(uint32_t key, const wchar16 *subkey, int options, int access, int *result)
