@@ -128,15 +128,18 @@ namespace Zentevo.Tests
 			File.WriteAllText(Path.Combine(folder, "notes.txt"), "-");
 			using (var form = new SmartPhoneForm())
 			{
+				string[] folders = null, files = null;
 				var boxes = Modals(() => Click(form, "ImportRegistryFileMenuItem"), dialog =>
 				{
-					Assert.Equal(new[] { "Registry" }, Items(Field<ComboBox>(dialog, "FolderComboBox").Items));
-					ListView files = Field<ListView>(dialog, "FilesListView");
-					Assert.Equal(new[] { "owner.reg" }, Items(files.Items));
-					files.Items[0].Selected = true;
+					folders = Items(Field<ComboBox>(dialog, "FolderComboBox").Items);
+					ListView list = Field<ListView>(dialog, "FilesListView");
+					files = Items(list.Items);
+					list.Items[0].Selected = true;
 					Click(dialog, "OkMenuItem");
 				});
 
+				Assert.Equal(new[] { "Registry" }, folders);
+				Assert.Equal(new[] { "owner.reg" }, files);
 				Assert.Equal(new[] { "Open", string.Format(message, Path.Combine(folder, "owner.reg")) }, boxes);
 				Assert.Equal(message.Contains("success") ? "Owner" : "none", DeviceInfoFormTests.ReadIdent("Name"));
 			}
