@@ -23,13 +23,7 @@ namespace Zentevo.Tests
 		public void StartsOnlyOnPocketPCAndCEPC(string platform, bool starts)
 		{
 			Platform(platform);
-			if (starts)
-			{
-				new DeviceInfoForm().Dispose();
-				return;
-			}
-			Exception refusal = Assert.Throws<InvalidProgramException>(() => new DeviceInfoForm());
-			Assert.Equal("Application was not built for this platform.", refusal.Message);
+			StartsOrIsRefused(() => new DeviceInfoForm(), starts);
 		}
 
 		[Theory]

@@ -45,6 +45,17 @@ namespace Zentevo.Tests
 			Environment.SetEnvironmentVariable("COREDLL_DEVICEID", presetAndPlatform);
 		}
 
+		protected static void StartsOrIsRefused(Func<Form> start, bool starts)
+		{
+			if (starts)
+			{
+				start().Dispose();
+				return;
+			}
+			Exception refusal = Assert.Throws<InvalidProgramException>(() => start());
+			Assert.Equal("Application was not built for this platform.", refusal.Message);
+		}
+
 		/// <summary>
 		/// Runs the action; each modal window that it opens is handed to the next handler, or, past
 		/// the handlers, closed. Returns the text of each window as "caption: message".

@@ -24,13 +24,7 @@ namespace Zentevo.Tests
 		public void StartsOnlyOnSmartPhone(string platform, bool starts)
 		{
 			Platform(platform);
-			if (starts)
-			{
-				new SmartPhoneForm().Dispose();
-				return;
-			}
-			Exception refusal = Assert.Throws<InvalidProgramException>(() => new SmartPhoneForm());
-			Assert.Equal("Application was not built for this platform.", refusal.Message);
+			StartsOrIsRefused(() => new SmartPhoneForm(), starts);
 		}
 
 		[Fact]
