@@ -109,7 +109,7 @@ namespace Zentevo.Tests
 				var boxes = Modals(() => Click(form, "ImportRegistryFileMenuItem"), dialog => PickFile(dialog, file));
 
 				Assert.Equal(new[] { "Open", message }, boxes);
-				Assert.Equal(message.StartsWith("Info") ? "Owner" : "none", ReadIdent("Name"));
+				Assert.Equal(message.StartsWith("Info") ? "Owner" : "none", ReadString(RegistryHiveKey.LocalMachine, "Ident", "Name"));
 			}
 		}
 
@@ -165,33 +165,6 @@ namespace Zentevo.Tests
 					((Button)control).PerformClick();
 				}
 			}
-		}
-
-		internal static string ReadIdent(string name)
-		{
-			var registry = new Registry { Location = RegistryHiveKey.LocalMachine, Section = "Ident" };
-			string value = null;
-			registry.Transfer(name, ref value, "none");
-			return value;
-		}
-
-		/// <summary>
-		/// Runs the form's message loop as Main does and does the action in it; true when the loop
-		/// ended by itself, false when it had to be closed after five seconds.
-		/// </summary>
-		internal static bool RunUntilClosed(Form form, Action action)
-		{
-			bool ended = true;
-			var start = new Timer { Interval = 100 };
-			start.Tick += delegate { start.Stop(); action(); };
-			var deadline = new Timer { Interval = 5000 };
-			deadline.Tick += delegate { deadline.Stop(); ended = false; form.Close(); };
-			start.Start();
-			deadline.Start();
-			Application.Run(form);
-			start.Dispose();
-			deadline.Dispose();
-			return ended;
 		}
 	}
 }

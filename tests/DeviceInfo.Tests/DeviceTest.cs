@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using Zentevo.WindowsCE;
+using Zentevo.WindowsCE.Win32;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -108,6 +110,37 @@ namespace Zentevo.Tests
 		protected static void Click(object owner, string menuItem)
 		{
 			Field<MenuItem>(owner, menuItem).PerformClick();
+		}
+
+		protected static string ReadString(RegistryHiveKey location, string section, string name)
+		{
+			string value = null;
+			new Registry { Location = location, Section = section }.Transfer(name, ref value, "none");
+			return value;
+		}
+
+		protected static string[] Items(System.Collections.IEnumerable items)
+		{
+			return items.Cast<object>().Select(item => item is ListViewItem ? ((ListViewItem)item).Text : item.ToString()).ToArray();
+		}
+
+		/// <summary>
+		/// Runs the form's message loop as Main does and does the action in it; true when the loop
+		/// ended by itself, false when it had to be closed after five seconds.
+		/// </summary>
+		protected static bool RunUntilClosed(Form form, Action action)
+		{
+			bool ended = true;
+			var start = new Timer { Interval = 100 };
+			start.Tick += delegate { start.Stop(); action(); };
+			var deadline = new Timer { Interval = 5000 };
+			deadline.Tick += delegate { deadline.Stop(); ended = false; form.Close(); };
+			start.Start();
+			deadline.Start();
+			Application.Run(form);
+			start.Dispose();
+			deadline.Dispose();
+			return ended;
 		}
 	}
 }

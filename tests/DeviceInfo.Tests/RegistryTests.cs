@@ -137,12 +137,5 @@ namespace Zentevo.Tests
 			new Registry { Location = location, Section = section }.Transfer(name, ref value, -1);
 			return value;
 		}
-
-		static string ReadString(RegistryHiveKey location, string section, string name)
-		{
-			string value = null;
-			new Registry { Location = location, Section = section }.Transfer(name, ref value, "none");
-			return value;
-		}
 	}
 }

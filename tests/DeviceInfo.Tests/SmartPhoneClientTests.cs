@@ -135,7 +135,7 @@ namespace Zentevo.Tests
 				Assert.Equal(new[] { "Registry" }, folders);
 				Assert.Equal(new[] { "owner.reg" }, files);
 				Assert.Equal(new[] { "Open", string.Format(message, Path.Combine(folder, "owner.reg")) }, boxes);
-				Assert.Equal(message.Contains("success") ? "Owner" : "none", DeviceInfoFormTests.ReadIdent("Name"));
+				Assert.Equal(message.Contains("success") ? "Owner" : "none", ReadString(RegistryHiveKey.LocalMachine, "Ident", "Name"));
 			}
 		}
 
@@ -156,7 +156,7 @@ namespace Zentevo.Tests
 			Platform("SmartPhone");
 			using (var form = new SmartPhoneForm())
 			{
-				Assert.True(DeviceInfoFormTests.RunUntilClosed(form, () => Click(form, "CloseMenuItem")));
+				Assert.True(RunUntilClosed(form, () => Click(form, "CloseMenuItem")));
 			}
 		}
 
@@ -181,11 +181,6 @@ namespace Zentevo.Tests
 		static string[] Rows(Form form)
 		{
 			return Items(Field<ListView>(form, "MainListView").Items);
-		}
-
-		internal static string[] Items(System.Collections.IEnumerable items)
-		{
-			return items.Cast<object>().Select(item => item is ListViewItem ? ((ListViewItem)item).Text : item.ToString()).ToArray();
 		}
 	}
 }

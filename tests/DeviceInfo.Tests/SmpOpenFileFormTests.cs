@@ -20,10 +20,10 @@ namespace Zentevo.Tests
 				DialogResult result = DialogResult.None;
 				Modals(() => result = dialog.ShowDialog(), form =>
 				{
-					folders = SmartPhoneClientTests.Items(Field<ComboBox>(form, "FolderComboBox").Items);
-					types = SmartPhoneClientTests.Items(Field<ComboBox>(form, "TypeComboBox").Items);
+					folders = Items(Field<ComboBox>(form, "FolderComboBox").Items);
+					types = Items(Field<ComboBox>(form, "TypeComboBox").Items);
 					ListView list = Field<ListView>(form, "FilesListView");
-					files = SmartPhoneClientTests.Items(list.Items);
+					files = Items(list.Items);
 					Click(form, "OkMenuItem");
 					openAfterOkWithoutFile = form.DialogResult == DialogResult.None;
 					list.Items[1].Selected = true;
@@ -51,8 +51,8 @@ namespace Zentevo.Tests
 				Modals(() => result = dialog.ShowDialog(), form =>
 				{
 					texts = new[] { form.Text, Field<MenuItem>(form, "OkMenuItem").Text, Field<MenuItem>(form, "CancelMenuItem").Text, Field<ColumnHeader>(form, "FileNameColumnHeader").Text };
-					types = SmartPhoneClientTests.Items(Field<ComboBox>(form, "TypeComboBox").Items);
-					files = SmartPhoneClientTests.Items(Field<ListView>(form, "FilesListView").Items);
+					types = Items(Field<ComboBox>(form, "TypeComboBox").Items);
+					files = Items(Field<ListView>(form, "FilesListView").Items);
 					Click(form, "CancelMenuItem");
 				});
 
@@ -75,9 +75,9 @@ namespace Zentevo.Tests
 				{
 					ListView files = Field<ListView>(form, "FilesListView");
 					Field<ComboBox>(form, "FolderComboBox").SelectedIndex = 1;
-					lists.Add(SmartPhoneClientTests.Items(files.Items));
+					lists.Add(Items(files.Items));
 					Field<ComboBox>(form, "TypeComboBox").SelectedIndex = 1;
-					lists.Add(SmartPhoneClientTests.Items(files.Items));
+					lists.Add(Items(files.Items));
 					form.Close();
 				});
 
