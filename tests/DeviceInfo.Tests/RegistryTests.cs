@@ -122,6 +122,10 @@ namespace Zentevo.Tests
 
 			string badValue = Write("[HKEY_LOCAL_MACHINE\\Ident]", "\"Data\"=hex:01,02");
 			Assert.Equal("Unsupported type of value: 'hex:01,02'", Assert.Throws<NotSupportedException>(() => Registry.ImportFromFile(badValue)).Message);
+
+			string badHive = Write("[HKEY_CURRENT_USER\\Software]", "[HKEY_USERS\\Software\\Imp]", "\"Other\"=\"x\"");
+			Assert.Equal("Invalid registry file content: 'HKEY_USERS'", Assert.Throws<NotSupportedException>(() => Registry.ImportFromFile(badHive)).Message);
+			Assert.Equal("none", ReadString(RegistryHiveKey.CurrentUserRoot, @"Software\Software\Imp", "Other"));
 		}
 
 		string Write(params string[] lines)

@@ -95,14 +95,9 @@ namespace Zentevo.WindowsCE.Win32
                     unsupportedLocation = true;
                     break;
             }
-            // Split always returns at least one element, so this inner test is never true and an
-            // unknown hive keeps the previous Location.
             if (unsupportedLocation)
             {
-                if (sections.Length <= 0)
-                {
-                    throw new NotSupportedException(string.Format(CultureInfo.InvariantCulture, "Invalid registry file content: '{0}'", location));
-                }
+                throw new NotSupportedException(string.Format(CultureInfo.InvariantCulture, "Invalid registry file content: '{0}'", location));
             }
             registry.Section = string.Empty;
             if (sections.Length > 1)

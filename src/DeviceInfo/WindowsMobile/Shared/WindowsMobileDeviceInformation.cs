@@ -37,8 +37,8 @@ namespace Zentevo.DeviceInfo.WindowsMobile.Shared
 
 			AddHeader(Resources.VersionInformation);
 			AddValue(Resources.PlatformLabel + Core.PlatformName);
-			// clr keeps the label as well, so the clipboard line carries it too.
-			AddValue(clr = Resources.ClrLabel + Environment.Version + Commons.GetCompactFrameworkReleaseInfo());
+			// clr keeps the version text without the label; the clipboard line puts its own in front.
+			AddValue(Resources.ClrLabel + (clr = Environment.Version + Commons.GetCompactFrameworkReleaseInfo()));
 			AddValue(Resources.OsLabel + Environment.OSVersion.ToString().Replace("Microsoft ", string.Empty));
 			AddValue(Resources.NameLabel + core.Name);
 			AddValue(Resources.CodenameLabel + core.Codename);
