@@ -270,18 +270,26 @@ static const char *hive_name(uint32_t key)
 	}
 }
 
-/* The folder of an open key or a root, or NULL for an unknown handle. */
+/* The folder of a key that open_handle gave out and is still open, or NULL. */
+static const char *open_key_path(uint32_t key)
+{
+	return key >= 1 && key <= (uint32_t)key_count ? key_paths[key - 1] : NULL;
+}
+
+/* The folder of an open key or a root; 0 for an unknown handle. */
 static int key_folder(uint32_t key, char *out, size_t size)
 {
 	const char *hive = hive_name(key);
+	const char *path;
 	if (hive != NULL) {
 		snprintf(out, size, "%s/registry/%s", device_root(), hive);
 		return 1;
 	}
-	if (key < 1 || (int)key > key_count || key_paths[key - 1] == NULL) {
+	path = open_key_path(key);
+	if (path == NULL) {
 		return 0;
 	}
-	snprintf(out, size, "%s", key_paths[key - 1]);
+	snprintf(out, size, "%s", path);
 	return 1;
 }
 
@@ -362,7 +370,7 @@ int RegCloseKey(uint32_t key)
 	if (hive_name(key) != NULL) {
 		return 0;
 	}
-	if (key < 1 || (int)key > key_count || key_paths[key - 1] == NULL) {
+	if (open_key_path(key) == NULL) {
 		return ERROR_INVALID_HANDLE;
 	}
 	free(key_paths[key - 1]);
