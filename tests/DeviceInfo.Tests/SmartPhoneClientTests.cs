@@ -104,8 +104,9 @@ namespace Zentevo.Tests
 			{
 				var boxes = Modals(() => Click(form, "CopyToClipboardMenuItem"));
 
+				string[] rows = Rows(form);
 				Assert.Equal(new[] { "DevInfo: Copied the item details to the clipboard." }, boxes);
-				Assert.Equal("CLR: " + Rows(form)[2].Substring(4) + "\r\nOS: " + Rows(form)[3].Substring(3)
+				Assert.Equal("CLR: " + rows[2].Substring(4) + "\r\nOS: " + rows[3].Substring(3)
 					+ "\r\nID1: 00 11 22 33 44 55 66 77 88 99\r\nID2: aa bb cc dd ee ff\r\n", File.ReadAllText(Path.Combine(Root, "clipboard.txt")));
 			}
 		}
