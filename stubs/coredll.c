@@ -144,8 +144,11 @@ void *LocalAlloc(unsigned flags, unsigned bytes)
 	return calloc(1, bytes > 0 ? bytes : 1);
 }
 
+static void clipboard_lost(void *memory);
+
 void *LocalFree(void *memory)
 {
+	clipboard_lost(memory);
 	free(memory);
 	return NULL;
 }
@@ -456,9 +459,13 @@ int RegSetValueExW(uint32_t key, const wchar16 *name, int reserved, int type, co
 	return 0;
 }
 
-/* ---- clipboard: Unicode text kept as UTF-8 in <root>/clipboard.txt ---- */
+/* ---- clipboard: Unicode text kept as UTF-8 in <root>/clipboard.txt ----
+ * As on the device, the clipboard owns the handle that SetClipboardData takes and the one that
+ * GetClipboardData hands out, until it is emptied or set again; a program that frees that handle
+ * with LocalFree frees the clipboard's content, which is then gone. */
 
 static int clipboard_open;
+static void *clipboard_data;
 
 static void clipboard_file(char *out, size_t size)
 {
@@ -486,9 +493,22 @@ int EmptyClipboard(void)
 	if (!clipboard_open) {
 		return 0;
 	}
+	free(clipboard_data);
+	clipboard_data = NULL;
 	clipboard_file(path, sizeof path);
 	remove(path);
 	return 1;
+}
+
+/* Called by LocalFree: when memory is the clipboard's own handle, its content is gone. */
+static void clipboard_lost(void *memory)
+{
+	char path[4096];
+	if (memory != NULL && memory == clipboard_data) {
+		clipboard_data = NULL;
+		clipboard_file(path, sizeof path);
+		remove(path);
+	}
 }
 
 int IsClipboardFormatAvailable(int format)
@@ -518,7 +538,14 @@ void *SetClipboardData(int format, void *data)
 		fclose(file);
 	}
 	free(text);
-	return file != NULL ? data : NULL;
+	if (file == NULL) {
+		return NULL;
+	}
+	if (data != clipboard_data) {
+		free(clipboard_data);
+		clipboard_data = data;
+	}
+	return data;
 }
 
 void *GetClipboardData(int format)
@@ -545,5 +572,7 @@ void *GetClipboardData(int format)
 	copy = LocalAlloc(0x40, (unsigned)(length + 1) * 2);
 	to_utf16(text, copy, (size_t)length + 1);
 	free(text);
+	free(clipboard_data);
+	clipboard_data = copy;
 	return copy;
 }

@@ -34,9 +34,13 @@ namespace Zentevo.WindowsCE
                     return;
                 }
                 NativeMethods.EmptyClipboard();
-                NativeMethods.SetClipboardData(UnicodeText, ptrUnicode);
+                bool owned = NativeMethods.SetClipboardData(UnicodeText, ptrUnicode) != IntPtr.Zero;
                 NativeMethods.CloseClipboard();
-                NativeMethods.LocalFree(ptrUnicode);
+                // Once set, the memory belongs to the clipboard; only memory it refused is freed here.
+                if (!owned)
+                {
+                    NativeMethods.LocalFree(ptrUnicode);
+                }
             }
         }
 
@@ -61,9 +65,9 @@ namespace Zentevo.WindowsCE
                     NativeMethods.CloseClipboard();
                     return string.Empty;
                 }
+                // The handle stays the clipboard's, so the text is copied out and nothing is freed.
                 string text = Marshal.PtrToStringUni(ptrUnicode);
                 NativeMethods.CloseClipboard();
-                NativeMethods.LocalFree(ptrUnicode);
                 return text;
             }
             return string.Empty;

@@ -19,6 +19,8 @@ namespace Zentevo.Tests
 
 			Assert.True(TextClipboard.IsText());
 			Assert.Equal("Grüße\r\nzwei", TextClipboard.Get());
+			// the clipboard owns what it was given and what it hands out: a read leaves it whole
+			Assert.Equal("Grüße\r\nzwei", TextClipboard.Get());
 
 			TextClipboard.Clear();
 			Assert.False(TextClipboard.IsText());
