@@ -61,7 +61,7 @@ namespace Zentevo.WindowsCE
 			}
 		}
 
-        public static int DisplayColors
+        public static long DisplayColors
         {
             get
             {
@@ -74,8 +74,9 @@ namespace Zentevo.WindowsCE
                 NativeMethods.ReleaseDeviceContext(IntPtr.Zero, deviceContext);
 
                 // Turns colour depth into a colour count, for example 16 bits per pixel gives
-                // 65536. Math.Pow returns a double, and the cast truncates it.
-                return (int)Math.Pow(2, bitsPerPixel);
+                // 65536. Math.Pow returns a double, and the cast truncates it; a long holds the
+                // 4294967296 colours of 32 bits per pixel.
+                return (long)Math.Pow(2, bitsPerPixel);
             }
         }
 

@@ -81,6 +81,8 @@ namespace Zentevo.Tests
 			Assert.Equal(65536, Core.DisplayColors);
 			Environment.SetEnvironmentVariable("COREDLL_BITSPIXEL", "8");
 			Assert.Equal(256, Core.DisplayColors);
+			Environment.SetEnvironmentVariable("COREDLL_BITSPIXEL", "32");
+			Assert.Equal(4294967296, Core.DisplayColors);
 		}
 	}
 }
