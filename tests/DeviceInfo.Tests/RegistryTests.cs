@@ -18,7 +18,7 @@ namespace Zentevo.Tests
 		public void TransfersEachTypeBothWays(RegistryHiveKey location)
 		{
 			var registry = new Registry("Maker", "App") { Mode = RegistryMode.Write, Location = location, Section = "Settings" };
-			string text = "Grüße";
+			string text = "Grüße €";
 			int number = -7;
 			bool flag = true;
 			Color colour = Color.FromArgb(10, 20, 30);
@@ -40,7 +40,7 @@ namespace Zentevo.Tests
 			registry.Transfer("Flag", ref flag, false);
 			registry.Transfer("Colour", ref colour, Color.White);
 			registry.Transfer("List", ref list, new[] { "x" });
-			Assert.Equal("Grüße", text);
+			Assert.Equal("Grüße €", text);
 			Assert.Equal(-7, number);
 			Assert.True(flag);
 			Assert.Equal(Color.FromArgb(10, 20, 30), colour);

@@ -350,17 +350,16 @@ namespace Zentevo.WindowsCE.Win32
                 {
                     string text = string.Empty;
                     int index = 0;
-                    // Zero bytes are dropped and every other byte becomes its own char, so from a
-                    // UTF-16 string only ASCII-range text survives; other characters come back
-                    // split into separate bytes.
-                    while (index < size)
+                    // Each two bytes are one little-endian UTF-16 char; null chars, such as a
+                    // stored terminator, are dropped.
+                    while (index + 1 < size)
                     {
-                        if (data[index] != 0)
+                        char c = (char)(data[index] | (data[index + 1] << 8));
+                        if (c != 0)
                         {
-                            char c = Convert.ToChar(data[index]);
                             text = text + c;
                         }
-                        index++;
+                        index += 2;
                     }
                     if (text == null)
                     {
