@@ -25,6 +25,7 @@ typedef uint16_t wchar16;
 #define ERROR_INVALID_HANDLE 6
 #define ERROR_NOT_SUPPORTED 50
 #define ERROR_INSUFFICIENT_BUFFER 122
+#define ERROR_BAD_PATHNAME 161
 #define ERROR_MORE_DATA 234
 #define IOCTL_HAL_GET_DEVICEID ((257 << 16) | (21 << 2))
 #define CF_UNICODETEXT 13
@@ -296,15 +297,19 @@ static int key_folder(uint32_t key, char *out, size_t size)
 	return 1;
 }
 
-/* Appends each non-empty part of a subkey name, lower-cased, with '/', '%' and '.' written as %XX. */
-static void append_subkey(char *path, size_t size, const wchar16 *subkey)
+/* Appends each non-empty part of a subkey name, lower-cased, with '/', '%' and '.' written as %XX;
+ * 0 for a name that starts with a backslash, which the device refuses. */
+static int append_subkey(char *path, size_t size, const wchar16 *subkey)
 {
 	char name[4096];
 	to_utf8(subkey, (size_t)-1, 1, name, sizeof name);
+	if (name[0] == '\\') {
+		return 0;
+	}
 	for (char *part = strtok(name, "\\"); part != NULL; part = strtok(NULL, "\\")) {
 		size_t n = strlen(path);
 		if (n + 2 >= size) {
-			return;
+			return 1;
 		}
 		path[n++] = '/';
 		for (const char *c = part; *c != '\0' && n + 4 < size; c++) {
@@ -316,6 +321,7 @@ static void append_subkey(char *path, size_t size, const wchar16 *subkey)
 		}
 		path[n] = '\0';
 	}
+	return 1;
 }
 
 static int open_handle(const char *path)
@@ -339,7 +345,9 @@ int RegOpenKeyExW(uint32_t key, const wchar16 *subkey, int options, int access, 
 	if (!key_folder(key, path, sizeof path)) {
 		return ERROR_INVALID_HANDLE;
 	}
-	append_subkey(path, sizeof path, subkey);
+	if (!append_subkey(path, sizeof path, subkey)) {
+		return ERROR_BAD_PATHNAME;
+	}
 	if (!is_folder(path)) {
 		return ERROR_FILE_NOT_FOUND;
 	}
@@ -359,7 +367,9 @@ int RegCreateKeyExW(uint32_t key, const wchar16 *subkey, int reserved, const wch
 	if (!key_folder(key, path, sizeof path)) {
 		return ERROR_INVALID_HANDLE;
 	}
-	append_subkey(path, sizeof path, subkey);
+	if (!append_subkey(path, sizeof path, subkey)) {
+		return ERROR_BAD_PATHNAME;
+	}
 	if (disposition != NULL) {
 		*disposition = is_folder(path) ? 2 : 1; /* REG_OPENED_EXISTING_KEY : REG_CREATED_NEW_KEY */
 	}

@@ -163,8 +163,7 @@ namespace Zentevo.WindowsCE.Win32
             }
             else if (_location == RegistryHiveKey.CurrentUserRoot)
             {
-                // For the root hives the path starts empty, so a set Section makes it start with a
-                // backslash.
+                // For the root hives the path starts empty, so a set Section is the whole path.
                 regKey = RegistryRootKey.CurrentUser;
             }
             else if (_location == RegistryHiveKey.LocalMachine)
@@ -177,7 +176,7 @@ namespace Zentevo.WindowsCE.Win32
             }
             if (!StringUtility.IsNullOrEmpty(_section))
             {
-                registryString += @"\" + _section;
+                registryString += (registryString.Length > 0 ? @"\" : string.Empty) + _section;
             }
 
             if (_mode == RegistryMode.Write)
