@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
 using Xunit;
 using Zentevo.WindowsCE.Win32;
@@ -17,6 +18,7 @@ namespace Zentevo.Tests
 		[InlineData(RegistryHiveKey.ClassesRoot)]
 		public void TransfersEachTypeBothWays(RegistryHiveKey location)
 		{
+			int freeHandle = FreeKeyHandle();
 			var registry = new Registry("Maker", "App") { Mode = RegistryMode.Write, Location = location, Section = "Settings" };
 			string text = "Grüße €";
 			int number = -7;
@@ -45,6 +47,8 @@ namespace Zentevo.Tests
 			Assert.True(flag);
 			Assert.Equal(Color.FromArgb(10, 20, 30), colour);
 			Assert.Equal(new[] { "a", "b c" }, list);
+			// every key that the transfers opened or created is closed again
+			Assert.Equal(freeHandle, FreeKeyHandle());
 		}
 
 		[Fact]
@@ -133,6 +137,23 @@ namespace Zentevo.Tests
 			string file = Path.Combine(Root, Guid.NewGuid().ToString("N") + ".reg");
 			File.WriteAllLines(file, lines, Encoding.Unicode);
 			return file;
+		}
+
+		[DllImport("coredll", EntryPoint = "RegCreateKeyExW", CharSet = CharSet.Unicode)]
+		static extern int RegCreateKeyEx(uint key, string subKey, int reserved, string className, int options, int access, IntPtr security, out int result, out int disposition);
+
+		[DllImport("coredll")]
+		static extern int RegCloseKey(int key);
+
+		/// <summary>
+		/// The handle that the device gives out next: the lowest one that no open key holds.
+		/// </summary>
+		static int FreeKeyHandle()
+		{
+			int handle, disposition;
+			Assert.Equal(0, RegCreateKeyEx(0x80000002, "Probe", 0, null, 0, 0, IntPtr.Zero, out handle, out disposition));
+			RegCloseKey(handle);
+			return handle;
 		}
 
 		static int ReadInt(RegistryHiveKey location, string section, string name)

@@ -291,8 +291,9 @@ namespace Zentevo.WindowsCE.Win32
                     return null;
                 }
 
-                // After creating, the key is opened a second time by path, and the returned object
-                // carries that newly opened handle.
+                // After creating, the created handle is closed and the key is opened a second time
+                // by path; the returned object carries that newly opened handle.
+                NativeMethods.RegCloseKey((uint)_hkey);
                 return OpenSubKey(subkey, true);
             }
 
