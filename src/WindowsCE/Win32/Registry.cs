@@ -197,19 +197,25 @@ namespace Zentevo.WindowsCE.Win32
                 }
             }
 
-            if (_mode == RegistryMode.Read)
+            try
             {
-                theValue = regKey.GetValue(name, defaultValue);
+                if (_mode == RegistryMode.Read)
+                {
+                    theValue = regKey.GetValue(name, defaultValue);
+                }
+                else if (type == Type.GetType("System.Int32"))
+                {
+                    regKey.SetValue(name, Convert.ToInt32(theValue));
+                }
+                else
+                {
+                    regKey.SetValue(name, theValue);
+                }
             }
-            else if (type == Type.GetType("System.Int32"))
+            finally
             {
-                regKey.SetValue(name, Convert.ToInt32(theValue));
+                regKey.Close();
             }
-            else
-            {
-                regKey.SetValue(name, theValue);
-            }
-            regKey.Close();
         }
 
         private sealed class RegistryRootKey
