@@ -56,6 +56,10 @@ namespace Zentevo.DeviceInfo
 				MessageBox.Show("Import .reg failed: " + e.Message, "Error", MessageBoxButtons.OK
 					, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
 			}
+			finally
+			{
+				dialog.Dispose();
+			}
 		}
 
 		public static string GetCompactFrameworkReleaseInfo()

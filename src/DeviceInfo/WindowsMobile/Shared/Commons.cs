@@ -50,6 +50,10 @@ namespace Zentevo.DeviceInfo.WindowsMobile.Shared
 				if (ofd.Visible) { ofd.Close(); }
 				MessageBox.Show(string.Format(Resources.RegistryFileImportFailed, ofd.FileName, ex.Message), Resources.ShortApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
 			}
+			finally
+			{
+				ofd.Dispose();
+			}
 		}
 
 		public static string GetCompactFrameworkReleaseInfo()
