@@ -324,6 +324,15 @@ static int append_subkey(char *path, size_t size, const wchar16 *subkey)
 	return 1;
 }
 
+/* The folder of a subkey of an open key or a root, in path: 0, or the error that refuses it. */
+static int subkey_folder(uint32_t key, const wchar16 *subkey, char *path, size_t size)
+{
+	if (!key_folder(key, path, size)) {
+		return ERROR_INVALID_HANDLE;
+	}
+	return append_subkey(path, size, subkey) ? 0 : ERROR_BAD_PATHNAME;
+}
+
 static int open_handle(const char *path)
 {
 	int slot = 0;
@@ -340,13 +349,11 @@ static int open_handle(const char *path)
 int RegOpenKeyExW(uint32_t key, const wchar16 *subkey, int options, int access, int *result)
 {
 	char path[4096];
+	int error = subkey_folder(key, subkey, path, sizeof path);
 	(void)options;
 	(void)access;
-	if (!key_folder(key, path, sizeof path)) {
-		return ERROR_INVALID_HANDLE;
-	}
-	if (!append_subkey(path, sizeof path, subkey)) {
-		return ERROR_BAD_PATHNAME;
+	if (error != 0) {
+		return error;
 	}
 	if (!is_folder(path)) {
 		return ERROR_FILE_NOT_FOUND;
@@ -359,16 +366,14 @@ int RegCreateKeyExW(uint32_t key, const wchar16 *subkey, int reserved, const wch
 	int access, void *security, int *result, int *disposition)
 {
 	char path[4096];
+	int error = subkey_folder(key, subkey, path, sizeof path);
 	(void)reserved;
 	(void)className;
 	(void)options;
 	(void)access;
 	(void)security;
-	if (!key_folder(key, path, sizeof path)) {
-		return ERROR_INVALID_HANDLE;
-	}
-	if (!append_subkey(path, sizeof path, subkey)) {
-		return ERROR_BAD_PATHNAME;
+	if (error != 0) {
+		return error;
 	}
 	if (disposition != NULL) {
 		*disposition = is_folder(path) ? 2 : 1; /* REG_OPENED_EXISTING_KEY : REG_CREATED_NEW_KEY */
