@@ -321,25 +321,25 @@ namespace Zentevo.WindowsCE
 			int platformStartOffset = BitConverter.ToInt32(outBuffer, 12);
 			int platformSize = BitConverter.ToInt32(outBuffer, 16);
 
-			StringBuilder sb1 = new StringBuilder();
-			StringBuilder sb2 = new StringBuilder();
+			StringBuilder presetIdBuilder = new StringBuilder();
+			StringBuilder platformIdBuilder = new StringBuilder();
 
 			for (int i = presetStartOffset; i < presetStartOffset + presetSize; i++)
 			{
 				// Each byte becomes two lowercase hex digits separated by spaces, for example
 				// bytes 0x4C and 0x00 become "4c 00".
-				sb1.Append(outBuffer[i].ToString("x2", CultureInfo.InvariantCulture));
-				sb1.Append(' ');
+				presetIdBuilder.Append(outBuffer[i].ToString("x2", CultureInfo.InvariantCulture));
+				presetIdBuilder.Append(' ');
 			}
 
 			for (int i = platformStartOffset; i < platformStartOffset + platformSize; i++)
 			{
-				sb2.Append(outBuffer[i].ToString("x2", CultureInfo.InvariantCulture));
-				sb2.Append(' ');
+				platformIdBuilder.Append(outBuffer[i].ToString("x2", CultureInfo.InvariantCulture));
+				platformIdBuilder.Append(' ');
 			}
 
-			_presetId = sb1.ToString().TrimEnd(' ');
-			_platformId = sb2.ToString().TrimEnd(' ');
+			_presetId = presetIdBuilder.ToString().TrimEnd(' ');
+			_platformId = platformIdBuilder.ToString().TrimEnd(' ');
 
 			AdjustDeviceIdAndSetInformation();
 		}
@@ -397,17 +397,16 @@ namespace Zentevo.WindowsCE
 			}
 
 			// Read and return
-			bool valid = false;
+			bool invalid = false;
 			var fs = new FileStream(DeviceIdFileName, FileMode.Open, FileAccess.Read, FileShare.None);
 
 			var serializedStart = new byte[10];
 			var serializedEnd = new byte[6];
 
-			// The "valid" flag is set to true when the file is rejected, so a true value leads to
-			// the exception below.
+			// A rejected file sets invalid, which leads to the exception below.
 			if (fs.Length != 16) // Is the file corrupt?
 			{
-				valid = true;
+				invalid = true;
 			}
 			else
 			{
@@ -418,7 +417,7 @@ namespace Zentevo.WindowsCE
 				// value.
 				if (serializedStart[0] != 0x4C || serializedStart[1] != 0x00 || serializedStart[4] != 0xF0 || serializedEnd[0] != 0x00 || serializedEnd[1] != 0x00 || serializedEnd[3] != 0xEF)
 				{
-					valid = true;
+					invalid = true;
 				}
 				else
 				{
@@ -440,7 +439,7 @@ namespace Zentevo.WindowsCE
 
 			fs.Close();
 
-			if (valid)
+			if (invalid)
 			{
 				// A wrong length or a marker mismatch throws InvalidOperationException. RefreshId
 				// does not catch this exception when it calls this method directly.
