@@ -32,12 +32,12 @@ namespace Zentevo.WindowsCE.Win32
         public void Import()
         {
             // The file is read as UTF-16, so a file saved in another encoding does not parse.
-            using (StreamReader stream = new StreamReader(_fileName, Encoding.Unicode))
+            using (StreamReader reader = new StreamReader(_fileName, Encoding.Unicode))
             {
                 Registry registry = new Registry();
                 registry.Mode = RegistryMode.Write;
                 string line;
-                while ((line = stream.ReadLine()) != null)
+                while ((line = reader.ReadLine()) != null)
                 {
                     line = line.Trim();
                     // Blank lines and lines starting with ';' are comments; any other line that is
@@ -114,19 +114,19 @@ namespace Zentevo.WindowsCE.Win32
             // The first '=' splits name from value, so a name containing '=' is cut short; a line
             // without '=' throws in Substring.
             int index = line.IndexOf('=');
-            string fileName = line.Substring(0, index).Trim().Trim('"');
+            string valueName = line.Substring(0, index).Trim().Trim('"');
             string value = line.Substring(index + 1).Trim();
             // '@' names the key's default value, which the registry stores under an empty name.
-            if (fileName == "@")
+            if (valueName == "@")
             {
-                fileName = string.Empty;
+                valueName = string.Empty;
             }
             if (StringUtility.StartsWith(value, "dword:"))
             {
                 // The text after "dword:" is parsed as hexadecimal; for example dword:0000001f
                 // gives 31.
                 int numValue = Convert.ToInt32(value.Substring(6), 16);
-                registry.Transfer(fileName, ref numValue, 0);
+                registry.Transfer(valueName, ref numValue, 0);
                 return;
             }
             if (StringUtility.StartsWith(value, "\""))
@@ -135,7 +135,7 @@ namespace Zentevo.WindowsCE.Win32
                 // with a quote.
                 value = value.Substring(1, value.Length - 2);
                 AdjustString(ref value);
-                registry.Transfer(fileName, ref value, string.Empty);
+                registry.Transfer(valueName, ref value, string.Empty);
                 return;
             }
             throw new NotSupportedException(string.Format(CultureInfo.InvariantCulture, "Unsupported type of value: '{0}'", value));
