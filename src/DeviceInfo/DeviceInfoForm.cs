@@ -23,7 +23,7 @@ namespace Zentevo.DeviceInfo
 		private MenuItem DeviceInfoMenuItem;
 		private MenuItem CopyToClipboardMenuItem;
 		private MenuItem ImportRegistryFileMenuItem;
-		private MenuItem Seperator1MenuItem;
+		private MenuItem Separator1MenuItem;
 		private MenuItem AboutMenuItem;
 		private MenuItem LanguageMenuItem;
 		private MenuItem CloseMenuItem;
@@ -104,7 +104,7 @@ namespace Zentevo.DeviceInfo
 			this.CopyToClipboardMenuItem = new MenuItem();
 			this.ImportRegistryFileMenuItem = new MenuItem();
 			this.LanguageMenuItem = new MenuItem();
-			this.Seperator1MenuItem = new MenuItem();
+			this.Separator1MenuItem = new MenuItem();
 			this.CloseMenuItem = new MenuItem();
 			this.AboutMenuItem = new MenuItem();
 			this.VersionLabel = new Label();
@@ -170,7 +170,7 @@ namespace Zentevo.DeviceInfo
 			this.DeviceInfoMenuItem.MenuItems.Add(this.CopyToClipboardMenuItem);
 			this.DeviceInfoMenuItem.MenuItems.Add(this.ImportRegistryFileMenuItem);
 			this.DeviceInfoMenuItem.MenuItems.Add(this.LanguageMenuItem);
-			this.DeviceInfoMenuItem.MenuItems.Add(this.Seperator1MenuItem);
+			this.DeviceInfoMenuItem.MenuItems.Add(this.Separator1MenuItem);
 			this.DeviceInfoMenuItem.MenuItems.Add(this.CloseMenuItem);
 			this.DeviceInfoMenuItem.Text = "DeviceInfo";
 			// 
@@ -189,9 +189,9 @@ namespace Zentevo.DeviceInfo
 			this.LanguageMenuItem.Text = "Language ...";
 			this.LanguageMenuItem.Click += new EventHandler(this.LanguageMenuItem_Click);
 			// 
-			// Seperator1MenuItem
+			// Separator1MenuItem
 			// 
-			this.Seperator1MenuItem.Text = "-";
+			this.Separator1MenuItem.Text = "-";
 			// 
 			// CloseMenuItem
 			// 

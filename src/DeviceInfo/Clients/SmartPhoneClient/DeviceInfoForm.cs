@@ -41,10 +41,10 @@ namespace Zentevo.DeviceInfo.Clients.SmartPhoneClient
 			InitializeControls();
 			this.Localization();
 
-			WindowsMobileDeviceInformation deviceInfomation = new WindowsMobileDeviceInformation(new SmartPhoneListStrategy(MainListView));
-			deviceInfomation.Populate();
+			WindowsMobileDeviceInformation deviceInformation = new WindowsMobileDeviceInformation(new SmartPhoneListStrategy(MainListView));
+			deviceInformation.Populate();
 
-			_commons = deviceInfomation.Commons;
+			_commons = deviceInformation.Commons;
 
 			// Set last, so OnResize ignores resizes that happen during construction.
 			this._initialized = true;

@@ -11,9 +11,9 @@ namespace Zentevo.DeviceInfo.WindowsMobile.Shared
 	{
 		readonly ListView _listView;
 
-		public SmartPhoneListStrategy(ListView listBox)
+		public SmartPhoneListStrategy(ListView listView)
 		{
-			_listView = listBox;
+			_listView = listView;
 		}
 
 		#region IDeviceInfoListStrategy Implementierung
