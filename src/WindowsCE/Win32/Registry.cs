@@ -62,26 +62,23 @@ namespace Zentevo.WindowsCE.Win32
         public void Transfer(string name, ref string theValue, string defaultValue)
         {
             object value = theValue;
-            object defaultObject = defaultValue;
-            Transfer(name, ref value, defaultObject, typeof(string));
+            Transfer(name, ref value, defaultValue, typeof(string));
             theValue = (string)value;
         }
 
         public void Transfer(string name, ref int theValue, int defaultValue)
         {
             object value = theValue;
-            object defaultObject = defaultValue;
-            Transfer(name, ref value, defaultObject, typeof(int));
+            Transfer(name, ref value, defaultValue, typeof(int));
             theValue = Convert.ToInt32(value);
         }
 
         public void Transfer(string name, ref bool theValue, bool defaultValue)
         {
             object value = theValue;
-            object defaultObject = defaultValue;
             // Booleans are stored as DWORDs, so a stored nonzero reads back as true and zero as
             // false.
-            Transfer(name, ref value, defaultObject, typeof(int));
+            Transfer(name, ref value, defaultValue, typeof(int));
             theValue = Convert.ToBoolean(value, CultureInfo.InvariantCulture);
         }
 
@@ -337,10 +334,10 @@ namespace Zentevo.WindowsCE.Win32
 
                 if (type == NativeMethods.RegistryValueType.DoubleWord)
                 {
-                    int b0 = Convert.ToInt32(data[0]);
-                    int b1 = Convert.ToInt32(data[1]);
-                    int b2 = Convert.ToInt32(data[2]);
-                    int b3 = Convert.ToInt32(data[3]);
+                    int b0 = data[0];
+                    int b1 = data[1];
+                    int b2 = data[2];
+                    int b3 = data[3];
                     // The four bytes are rebuilt little-endian; for example bytes 01 02 00 00 give
                     // 0x0201, which is 513.
                     int theValue = (b0 | (b1 << 8)) | ((b2 | (b3 << 8)) << 0x10);
