@@ -38,9 +38,8 @@ namespace Zentevo.WindowsMobile.Forms
 			FolderComboBox.Width = this.Width;
 			TypeComboBox.Width = this.Width;
 			FilesListView.Width = this.Width;
-			// Stretches the list so its bottom meets the form's bottom edge. This works out to
-			// Height = this.Height - Top.
-			FilesListView.Height = FilesListView.Height + (this.Height - FilesListView.Height - FilesListView.Top); 
+			// Stretches the list so its bottom meets the form's bottom edge.
+			FilesListView.Height = this.Height - FilesListView.Top;
 		}
 
 		public string InitialDirectory
